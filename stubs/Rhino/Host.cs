@@ -18,11 +18,6 @@ namespace Rhino
 
     static int Main(string[] args)
     {
-      if (args.Length != 1)
-      {
-        Console.Error.WriteLine("usage: RhinoCommon PLUGIN.dll");
-        return 2;
-      }
       if (!Load(Assembly.LoadFrom(args[0])))
         return 1;
       Console.Write("Command: ");
