@@ -85,9 +85,9 @@ public class CommandTests
     var twins = new (Command project, Command script)[]
     {
       (new ProjectCommand_launch(), new Command_launch()),
-      (new ProjectCommand_0383e29d(), new Command_launch_DKUI()),
+      (new ProjectCommand_launch_DKUI(), new Command_launch_DKUI()),
       (new ProjectCommand_Test_RCP(), new Command_Test_RCP()),
-      (new ProjectCommand_06cd496c(), new Command_Test_RCP_DKUI()),
+      (new ProjectCommand_Test_RCP_DKUI(), new Command_Test_RCP_DKUI()),
     };
     foreach (var (project, script) in twins)
     {

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
 {
-  public partial class ProjectCommand_0383e29d : Rhino.Commands.Command
+  public partial class ProjectCommand_launch_DKUI : Rhino.Commands.Command
   {
     protected override Rhino.Commands.Result RunCommand(Rhino.RhinoDoc doc, Rhino.Commands.RunMode mode)     {
       // Repeated on each run so RunCode always follows initialisation.

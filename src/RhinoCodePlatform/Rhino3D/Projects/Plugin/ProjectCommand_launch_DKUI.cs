@@ -6,7 +6,7 @@ using Rhino.Geometry;
 namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
 {
   [Rhino.Commands.CommandStyle(Rhino.Commands.Style.ScriptRunner)]
-  public partial class ProjectCommand_0383e29d : Rhino.Commands.Command
+  public partial class ProjectCommand_launch_DKUI : Rhino.Commands.Command
   {
     /// <summary>
     /// Fixed identifier passed to the shared runner; it must differ from the other command's
@@ -14,13 +14,13 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
     /// </summary>
     public System.Guid CommandId { get; } = new System.Guid("0383e29d-5e6a-43bd-91ae-aa0e0a721b24");
 
-    public ProjectCommand_0383e29d()
+    public ProjectCommand_launch_DKUI()
     {
       // Each construction overwrites Instance, so it holds the latest instance and stays null
       // before any.
       Instance = this;
     }
-    public static ProjectCommand_0383e29d Instance { get; private set; }
+    public static ProjectCommand_launch_DKUI Instance { get; private set; }
 
     public override string EnglishName
     {

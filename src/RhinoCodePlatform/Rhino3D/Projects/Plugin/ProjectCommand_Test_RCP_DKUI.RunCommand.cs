@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
 {
-  public partial class ProjectCommand_06cd496c : Rhino.Commands.Command
+  public partial class ProjectCommand_Test_RCP_DKUI : Rhino.Commands.Command
   {
     protected override Rhino.Commands.Result RunCommand(Rhino.RhinoDoc doc, Rhino.Commands.RunMode mode)     {
       // Initialisation precedes RunCode on every invocation, so the runner never sees an
